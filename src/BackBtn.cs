@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class BackBtn : MonoBehaviour {
+
+	public void onBackBtn () {
+ 		SceneManager.LoadScene ("home");
+	}
+	
+}
