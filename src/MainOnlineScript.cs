@@ -84,7 +84,7 @@ public class MainOnlineScript : MonoBehaviour {
 			bestScoreTxt.text = PlayerPrefs.GetFloat("timeoutScore") + string.Empty; 
 		}
 		else if(sceneNum==2) {
-			bestScoreTxt.text = PlayerPrefs.GetInt("crossbarHighscore") + string.Empty; 
+			bestScoreTxt.text = PlayerPrefs.GetInt("crossbarScore") + string.Empty; 
 		}
 		else if(sceneNum==3){
 			onDCopen();
