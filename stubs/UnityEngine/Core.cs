@@ -74,6 +74,8 @@ namespace UnityEngine
 
 		public Component GetComponent(Type t) => components.FirstOrDefault(t.IsInstanceOfType);
 
+		public T[] GetComponents<T>() => components.OfType<T>().ToArray();
+
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
 		public Component AddComponent(Type t)
@@ -263,6 +265,18 @@ namespace UnityEngine
 		public static Action<Exception> onError = e => Console.WriteLine("[error] " + e);
 
 		static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+
+		// Ends the run's scene and clears the loop, for the host's next start.
+		public static void reset()
+		{
+			foreach (GameObject g in sceneObjects.Where(o => o.transform.parent == null).ToList()) destroy(g);
+			objects.Clear();
+			coroutines.Clear();
+			invokes.Clear();
+			toDestroy.Clear();
+			sceneToLoad = null;
+			Time.timeScale = 1f;
+		}
 
 		public static IEnumerable<GameObject> sceneObjects => objects.Where(o => !o.isPrefab && !o.destroyed);
 

@@ -37,15 +37,16 @@ namespace UnityEngine
 
 	public class Collider : Component {}
 
-	// A box around the object's position, of its size times the object's scale.
+	// An axis-aligned box around the object's position (moved by center), of its size times the object's scale.
 	public class BoxCollider : Collider
 	{
 		public Vector3 size = Vector3.one;
+		public Vector3 center;
 
 		// Where along from->to (0..1) the segment enters the box, or -1.
 		internal float enter(Vector3 from, Vector3 to)
 		{
-			Vector3 c = transform.position, h = Vector3.Scale(transform.lossyScale, size) * 0.5f;
+			Vector3 c = transform.TransformPoint(center), h = Vector3.Scale(transform.lossyScale, size) * 0.5f;
 			float[] o = { from.x, from.y, from.z }, d = { to.x - from.x, to.y - from.y, to.z - from.z };
 			float[] lo = { c.x - Math.Abs(h.x), c.y - Math.Abs(h.y), c.z - Math.Abs(h.z) };
 			float[] hi = { c.x + Math.Abs(h.x), c.y + Math.Abs(h.y), c.z + Math.Abs(h.z) };
