@@ -16,6 +16,7 @@ public static class Host
 	static readonly StringBuilder output = new StringBuilder();
 	static Dictionary<string, string> shown;
 	static bool showAll;
+	static List<GameObject> builtHidden = new List<GameObject>();
 
 	static void print(string line) => output.AppendLine(line);
 
@@ -39,6 +40,7 @@ public static class Host
 			print("[scene] " + name);
 			shown = null;
 			Scenes.build(name);
+			builtHidden = EngineLoop.sceneObjects.Where(o => !o.activeInHierarchy).ToList();
 		};
 		EngineLoop.loading = true;
 		EngineLoop.sceneLoader(scene);
@@ -118,11 +120,19 @@ public static class Host
 		return g;
 	}
 
+	// Calls a method on the object, or on the script that holds the object (a button) in a field; a button
+	// that is not interactable calls nothing.
 	static void invoke(string[] w)
 	{
 		try {
 			GameObject g = find(w[0]);
-			foreach (object target in new object[] { g }.Concat(g.GetComponents<Component>())) {
+			if (g.GetComponent<Button>()?.interactable == false) {
+				print("[disabled] " + w[0]);
+				return;
+			}
+			var holders = EngineLoop.sceneObjects.SelectMany(o => o.GetComponents<MonoBehaviour>()).Where(c => c.GetType().GetFields()
+				.Any(f => f.GetValue(c) is UnityEngine.Object v && (v == g || g.GetComponents<Component>().Contains(v))));
+			foreach (object target in new object[] { g }.Concat(g.GetComponents<Component>()).Concat(holders)) {
 				MethodInfo m = target.GetType().GetMethods().FirstOrDefault(x => x.Name == w[1] && x.GetParameters().Length == (w.Length > 2 ? 1 : 0));
 				if (m == null) continue;
 				object[] args = w.Length > 2 ? new[] { Convert.ChangeType(w[2], m.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) } : null;
@@ -157,7 +167,8 @@ public static class Host
 	{
 		var now = new Dictionary<string, string>();
 		foreach (GameObject g in EngineLoop.sceneObjects.Where(o => o.activeInHierarchy).ToList()) {
-			string text = g.GetComponent<Text>()?.text ?? g.GetComponent<InputField>()?.text;
+			Sprite sprite = g.GetComponent<Image>()?.sprite;
+			string text = g.GetComponent<Text>()?.text ?? g.GetComponent<InputField>()?.text ?? (sprite != null ? "[" + sprite.name + "]" : null);
 			now[path(g)] = text?.Replace("\n", " / ");
 		}
 		return now;
@@ -168,6 +179,7 @@ public static class Host
 		var now = screen();
 		if (shown == null) {
 			foreach (var p in now.Where(p => showAll || !string.IsNullOrEmpty(p.Value))) print(p.Value == null ? p.Key : p.Key + ": " + p.Value);
+			foreach (GameObject g in builtHidden.Where(o => o.activeInHierarchy && !showAll)) print("[+] " + path(g));
 			shown = now;
 			showAll = false;
 		}

@@ -89,10 +89,11 @@ public static class Scenes
 			foreach (Component c in named.Values.ToList().SelectMany(g => g.GetComponents<MonoBehaviour>())) {
 				foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) {
 					if (skip.Contains(f.Name) || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
+					Transform under = hidden.Contains(c.GetType()) ? c.transform : parent;
 					if (f.FieldType.IsArray && f.GetValue(c) is Array a) {
-						for (int i = 0; i < a.Length; i++) a.SetValue(a.GetValue(i) ?? resolve(f.FieldType.GetElementType(), f.Name + i, parent), i);
+						for (int i = 0; i < a.Length; i++) a.SetValue(a.GetValue(i) ?? resolve(f.FieldType.GetElementType(), f.Name + i, under), i);
 					} else if (!f.FieldType.IsArray && f.GetValue(c) == null) {
-						f.SetValue(c, resolve(f.FieldType, f.Name, parent));
+						f.SetValue(c, resolve(f.FieldType, f.Name, under));
 					}
 				}
 			}
@@ -245,6 +246,7 @@ public static class Scenes
 		cam.gameObject.tag = "MainCamera";
 		cam.transform.localPosition = new Vector3(0, 1.11f, -3);
 		cam.ball = ball.transform;
+		ball.cameraScript = cam;
 		Camera targetCam = add<Camera>("targetCam");
 		targetCam.transform.position = new Vector3(0, 1.22f, 40);
 		add<AmbientSound>("ambientSound");

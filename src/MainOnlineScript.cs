@@ -259,8 +259,8 @@ public class MainOnlineScript : MonoBehaviour {
 				getProfilePic();
 			}
 		}
-		else if(sceneNum == 4){ 
-			SceneManager.LoadScene("multiplayerMenuScene");
+		else if(sceneNum == 3 || sceneNum == 4){ 
+			SceneManager.LoadScene(sceneNum == 3 ? "DCMenuScene" : "multiplayerMenuScene");
 		}
 		else{
 			showScoreMethods[sceneNum]();

@@ -5,9 +5,8 @@ public class ManqMenu : MonoBehaviour {
     Animator anim;
 
     // Use this for initialization
-    void Start () {
-        // Fetched in Start, so hideMenu or showMenu called before the first frame would find anim
-        // unset.
+    void Awake () {
+        // Awake runs on activation, so showMenu works right after SetActive(true).
         anim = GetComponent<Animator>();
 	}
 	

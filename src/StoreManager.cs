@@ -159,7 +159,7 @@ public class StoreManager : MonoBehaviour {
 
 	IEnumerator updateCoinsOnline (){
 
-		WWW www = new WWW("http://game-backend.example/FreeKickKings/funcs/updateCoins.php?idUser="+PlayerPrefs.GetInt("userId")+
+		WWW www = new WWW("http://game-backend.example/FreeKickKings/funcs/updateCoins.php?idUser="+PlayerPrefs.GetString("userId")+
 			"&coins="+PlayerPrefs.GetInt("coins"));
 
 		yield return www;
