@@ -10,7 +10,7 @@ public class GameServer
 {
 	class User { public string name = "", email, gender, ageRange; public int coins, games, wins; }
 	class Challenge { public int id, created; public string challengerId, parms, highscorerId; public float highscore; }
-	class Match { public int id; public string[] ids = new string[3], players = new string[3]; public string parms; public bool joined, cancelled, won; public Dictionary<string, string> shots = new(); }
+	class Match { public int id; public string[] ids = new string[3], players = new string[3]; public string parms; public bool joined, cancelled; public Dictionary<string, string> shots = new(); }
 
 	readonly Dictionary<string, User> users = new();
 	readonly List<Challenge> challenges = new();
@@ -203,11 +203,11 @@ public class GameServer
 			if (m == null || !m.joined) return "";
 			return m.ids[2] + "*" + m.id + "*" + m.players[2] + "*" + name(m.ids[2]) + "*" + level(m.ids[2]);
 		case "addShotData":
-			if (m == null) return null;
+			if (m == null || m.cancelled) return null;
 			m.shots[p("playerNb") + "_" + p("shotNb")] = p("shotData");
 			return "1";
 		case "checkOppShot":
-			if (m == null) return null;
+			if (m == null || m.cancelled) return null;
 			return m.shots.GetValueOrDefault((p("playerNb") == "1" ? "2" : "1") + "_" + p("turn"), "");
 		case "incrementGames":
 			user(p("id")).games++;
