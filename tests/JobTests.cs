@@ -158,6 +158,7 @@ public class JobTests
 		Play.run("target setTouchEnabled true", "touch 640 400", "target setTouchEnabled false");
 		Assert.True(GameObject.Find("target").GetComponent<Target>().getTargetPos().y > 1.5f);
 		Assert.Contains("[+] manqMenu", Play.run("manqMenu SetActive true; manqMenu showMenu", "manq addManq", "manq addManq", "manq removeManq", "manq moveforward"));
+		Assert.Equal("manqMenu", GameObject.Find("manqMenu").GetComponent<Animator>().state);
 		Transform wall = GameObject.Find("manq").transform;
 		Assert.Equal(1, wall.childCount);
 		Assert.Equal(9.5f, wall.localPosition.z, 3);

@@ -94,6 +94,18 @@ public class RuleTests
 	}
 
 	[Fact]
+	public void DailyChallengeMenu_connectingFinishesTheLogInAndShowsTheMenusData()
+	{
+		string id = Play.newUser();
+		Assert.Contains("[+] menuConnectBtn", Play.start("DCMenuScene", id));
+		string login = Play.run("menuConnectBtn fbLogin", "wait 1");
+		Assert.Contains("addUser.php?id=" + id, login);
+		Assert.Contains("[scene] DCMenuScene", login);
+		Assert.Contains("rankDCtxt: 1000000", login);
+		Assert.Equal(2550, PlayerPrefs.GetInt("coins"));
+	}
+
+	[Fact]
 	public void Leaderboard_ownRowAdoptsAHigherServerScore()
 	{
 		string me = Play.newUser();
