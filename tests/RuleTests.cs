@@ -24,7 +24,9 @@ public class RuleTests
 		Transform hit = GameObject.Find("hitPoint").transform;
 		Play.run("swipe 600 100 660 370", "wait 2");
 		Vector3 first = hit.position;
-		Assert.True(first.y > 0);
+		float distance = Vector3.Distance(new Vector3(first.x, first.y, 49.99f), GameObject.Find("target").GetComponent<Target>().getTargetPos());
+		Assert.InRange(distance, 0.05f, 0.99f);
+		Assert.Equal((Mathf.Round((10 - 5 * distance) * 10) / 10).ToString("0.0"), Play.text("ballTxts0"));
 		ball.reset();
 		ball.remoteShot(ball.getShotData());
 		Play.run("wait 2");
