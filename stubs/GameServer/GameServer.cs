@@ -92,6 +92,7 @@ public class GameServer
 	string answer(string page, IQueryCollection q)
 	{
 		string p(string key) => q[key].ToString();
+		string[] ids = p("ids").Split(',');
 		switch (page) {
 		case "addUser.php":
 			User u = user(p("id"));
@@ -129,14 +130,13 @@ public class GameServer
 			}
 			return "1";
 		case "getChallenges.php":
-			string[] friends = p("ids").Split(',');
-			return challengeList(challenges.Where(x => friends.Contains(x.challengerId)), p("lastCheck"));
+			return challengeList(challenges.Where(x => ids.Contains(x.challengerId)), p("lastCheck"));
 		case "getMyChallenges.php":
 			return challengeList(challenges.Where(x => x.challengerId == p("id")), p("lastCheck"));
 		case "getTimeoutScores.php":
-			return board(timeoutScores.Where(s => p("ids").Split(',').Contains(s.Key)), num);
+			return board(timeoutScores.Where(s => ids.Contains(s.Key)), num);
 		case "getCrossbarScores.php":
-			return board(crossbarScores.Where(s => p("ids").Split(',').Contains(s.Key)), s => s.ToString());
+			return board(crossbarScores.Where(s => ids.Contains(s.Key)), s => s.ToString());
 		case "getTimeoutGlobalScores.php":
 			return board(timeoutScores, num);
 		case "getCrossbarGlobalScores.php":
@@ -182,7 +182,8 @@ public class GameServer
 		case "getMyLevel":
 			return level(p("id")).ToString();
 		case "getScores":
-			return board(users.Where(u => p("ids").Split(',').Contains(u.Key) && u.Value.games > 0).Select(u => new KeyValuePair<string, int>(u.Key, u.Value.wins)), s => s.ToString());
+			string[] ids = p("ids").Split(',');
+			return board(users.Where(u => ids.Contains(u.Key) && u.Value.games > 0).Select(u => new KeyValuePair<string, int>(u.Key, u.Value.wins)), s => s.ToString());
 		case "getGlobalScores":
 			return board(users.Where(u => u.Value.games > 0).Select(u => new KeyValuePair<string, int>(u.Key, u.Value.wins)), s => s.ToString());
 		case "find":

@@ -17,7 +17,6 @@ namespace UnityEngine
 		public string error;
 		public string text = string.Empty;
 		public byte[] bytes = new byte[0];
-		public bool isDone = true;
 
 		// The request starts here and its answer arrives before the constructor returns.
 		public WWW(string url)

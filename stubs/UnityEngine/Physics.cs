@@ -68,7 +68,6 @@ namespace UnityEngine
 	{
 		public Vector3 velocity;
 		public Vector3 angularVelocity;
-		public bool useGravity = true;
 		public bool isKinematic;
 	}
 
@@ -97,7 +96,7 @@ namespace UnityEngine
 			if (dt <= 0) return;
 			foreach (Rigidbody rb in EngineLoop.sceneObjects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<Rigidbody>()).ToList()) {
 				if (rb.isKinematic) continue;
-				Vector3 a = rb.useGravity ? gravity : Vector3.zero;
+				Vector3 a = gravity;
 				Vector3 from = rb.transform.position, to = from + rb.velocity * dt + a * (0.5f * dt * dt);
 				BoxCollider first = null;
 				float best = 2;
