@@ -108,6 +108,7 @@ public class TargetTimeout : MonoBehaviour {
 		score = Mathf.RoundToInt(score*10f)/10f;
 
 		finalScore += score;
+		finalScore = Mathf.Round(finalScore * 10f) / 10f;
 
 
 		if(!timeout && !lastShot) {

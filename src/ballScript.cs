@@ -52,11 +52,12 @@ public class ballScript : MonoBehaviour {
 		shoot(aim, power, spin);
 	}
 
-	// The ball flies along its exact path under gravity, faster with more power, through the aim point.
+	// The ball flies along its exact path under gravity, faster with more power, through the aim point;
+	// from far it flies fast enough to get there within 1.8 s.
 	void shoot(Vector3 aim, float power, Vector3 spin) {
 		Vector3 from = transform.position;
 		float flat = new Vector3(aim.x - from.x, 0, aim.z - from.z).magnitude;
-		float t = flat / (12f + 18f * power);
+		float t = flat / (Mathf.Max(12f, flat / 1.8f) + 18f * power);
 		rb.isKinematic = false;
 		rb.velocity = (aim - from - Physics.gravity * (0.5f * t * t)) / t;
 		rb.angularVelocity = spin;

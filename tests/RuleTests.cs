@@ -81,6 +81,37 @@ public class RuleTests
 	}
 
 	[Fact]
+	public void Timeout_weakestKickFromTheFarthestSetupScoresBeforeTheNextSetup()
+	{
+		Play.start("timeoutScene");
+		Play.run("wait 0.1");
+		GameObject.Find("ballContainer").GetComponent<ballPlayerContainer>().setPosition(new Vector3(-25, 0.11f, 15));
+		GameObject.Find("manq").GetComponent<ManqsScript>().setManq(0);
+		TargetTimeout target = GameObject.Find("targetTimeout").GetComponent<TargetTimeout>();
+		target.reset();
+		Assert.Contains("sfx kick", Play.run("swipe 640 310 640 360"));
+		Play.run("wait 1.95");
+		Assert.True(target.getFinalScore() > 0);
+	}
+
+	[Fact]
+	public void Timeout_totalReadsToOneDecimalShownKeptAndSent()
+	{
+		Play.start("timeoutScene");
+		Play.run("swipe 640 100 640 700", "wait 2");
+		GameObject target = GameObject.Find("targetTimeout");
+		Vector3 aim = target.GetComponent<TargetTimeout>().getTargetPos();
+		target.SendMessage("OnBallHit", aim + Vector3.up * 0.98f);
+		target.SendMessage("OnBallHit", aim + Vector3.up * 0.86f);
+		Assert.Contains("scoreTxt: 10.8", Play.run("wait 1.1"));
+		Play.run("wait 31");
+		string end = Play.run("wait 6");
+		Assert.Contains("txtscoref: 10.8", end);
+		Assert.Contains("updateTimeoutScore.php?idUser=&score=10.8\n", end.Replace("\r", "") + "\n");
+		Assert.Equal("10.8", PlayerPrefs.GetFloat("timeoutScore").ToString());
+	}
+
+	[Fact]
 	public void Multiplayer_secondPlayerWaitsFirst_lostConnectionForfeits()
 	{
 		string me = Play.newUser(), opp = Play.newUser();

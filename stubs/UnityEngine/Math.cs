@@ -129,6 +129,7 @@ namespace UnityEngine
 		public static int FloorToInt(float f) => (int)MathF.Floor(f);
 		public static float Floor(float f) => MathF.Floor(f);
 		public static float Abs(float f) => MathF.Abs(f);
+		public static float Max(float a, float b) => MathF.Max(a, b);
 		public static float Clamp01(float f) => f < 0 ? 0 : f > 1 ? 1 : f;
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 	}
