@@ -107,7 +107,7 @@ public class RuleTests
 		Play.run("wait 31");
 		string end = Play.run("wait 6");
 		Assert.Contains("txtscoref: 10.8", end);
-		Assert.Contains("updateTimeoutScore.php?idUser=&score=10.8\n", end.Replace("\r", "") + "\n");
+		Assert.Contains("updateTimeoutScore.php?idUser=&score=10.8" + System.Environment.NewLine, end);
 		Assert.Equal("10.8", PlayerPrefs.GetFloat("timeoutScore").ToString());
 	}
 
