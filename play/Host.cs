@@ -20,6 +20,9 @@ public static class Host
 
 	static void print(string line) => output.AppendLine(line);
 
+	// The commands' numbers are written with a dot, whatever the device's language.
+	static float num(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+
 	// Opens a scene on a data folder (PlayerPrefs, avatars, caches) and returns what it shows.
 	public static string start(string scene, string dataFolder)
 	{
@@ -66,7 +69,7 @@ public static class Host
 		if (w.Length == 0) return string.Empty;
 		switch (w[0]) {
 		case "wait":
-			frames((int)Math.Round(float.Parse(w[1]) / frameTime));
+			frames((int)Math.Round(num(w[1]) / frameTime));
 			break;
 		case "show":
 			shown = null;
@@ -77,10 +80,10 @@ public static class Host
 			frames(3);
 			break;
 		case "touch":
-			press(new[] { new Vector3(float.Parse(w[1]), float.Parse(w[2]), 0) });
+			press(new[] { new Vector3(num(w[1]), num(w[2]), 0) });
 			break;
 		case "swipe":
-			Vector3 a = new Vector3(float.Parse(w[1]), float.Parse(w[2]), 0), b = new Vector3(float.Parse(w[3]), float.Parse(w[4]), 0);
+			Vector3 a = new Vector3(num(w[1]), num(w[2]), 0), b = new Vector3(num(w[3]), num(w[4]), 0);
 			press(new[] { a, (a + b) * 0.5f, b });
 			break;
 		case "set":
@@ -149,7 +152,7 @@ public static class Host
 	static void set(GameObject g, string value)
 	{
 		if (g.GetComponent<InputField>() != null) g.GetComponent<InputField>().text = value;
-		else if (g.GetComponent<Slider>() != null) g.GetComponent<Slider>().value = float.Parse(value);
+		else if (g.GetComponent<Slider>() != null) g.GetComponent<Slider>().value = num(value);
 		else if (g.GetComponent<Dropdown>() != null) g.GetComponent<Dropdown>().value = int.Parse(value);
 	}
 

@@ -6,6 +6,7 @@ using System.IO;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using Facebook.Unity;
+using System.Globalization;
 
 public class ChallengeItemScript : MonoBehaviour {
 
@@ -32,7 +33,7 @@ public class ChallengeItemScript : MonoBehaviour {
 		string s = System.Text.Encoding.UTF8.GetString(bytes);
 		userName = s;
 		parms = challenge[2];
-		highScore = float.Parse(challenge[3]);
+		highScore = float.Parse(challenge[3], CultureInfo.InvariantCulture);
 
 		bytes = System.Convert.FromBase64String(challenge[4]);
 		s = System.Text.Encoding.UTF8.GetString(bytes);
@@ -83,6 +84,7 @@ public class ChallengeItemScript : MonoBehaviour {
 
 	private IEnumerator downloadAvatar (WWW www, string id) {
 		yield return www;
+		if (www.error != null) yield break;
 		Texture2D tex = new Texture2D (32, 32, TextureFormat.RGB24, false);
 		www.LoadImageIntoTexture (tex);
 		avatar.sprite = Sprite.Create (tex, new Rect(0, 0, tex.width, tex.height), Vector2.zero);

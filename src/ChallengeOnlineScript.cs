@@ -6,6 +6,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 using Facebook.Unity;
+using System.Globalization;
 
 public class ChallengeOnlineScript : MonoBehaviour {
 		
@@ -31,7 +32,7 @@ public class ChallengeOnlineScript : MonoBehaviour {
 	}
 
 	private IEnumerator addChallengeCo () {
-		string url = "http://dallano.example/FreeKickKings/funcs/addChallenge.php?id="+PlayerPrefs.GetString("userId")+"&params="+getParams()+"&score="+target.getFinalScore();
+		string url = "http://dallano.example/FreeKickKings/funcs/addChallenge.php?id="+PlayerPrefs.GetString("userId")+"&params="+getParams()+"&score="+target.getFinalScore().ToString(CultureInfo.InvariantCulture);
 		WWW www = new WWW(url);
 
 		yield return www;
@@ -48,7 +49,7 @@ public class ChallengeOnlineScript : MonoBehaviour {
 		string highscorer = PlayerPrefs.GetString("highscorerId");
 		string user = PlayerPrefs.GetString("userId");
 
-		string url = "http://dallano.example/FreeKickKings/funcs/updateChallenge.php?id="+PlayerPrefs.GetString("challengeId")+"&userId="+PlayerPrefs.GetString("userId")+"&score="+score;
+		string url = "http://dallano.example/FreeKickKings/funcs/updateChallenge.php?id="+PlayerPrefs.GetString("challengeId")+"&userId="+PlayerPrefs.GetString("userId")+"&score="+score.ToString(CultureInfo.InvariantCulture);
 		WWW www = new WWW(url);
 
 		StartCoroutine(WaitForRequest(www));
@@ -85,13 +86,13 @@ public class ChallengeOnlineScript : MonoBehaviour {
 		int maqNb = Int32.Parse(tokens[3]);
 
 		tokens = ball.Split(',');
-		ballContainer.setPosition(new Vector3(float.Parse(tokens[0]), float.Parse(tokens[1]), float.Parse(tokens[2])));
+		ballContainer.setPosition(new Vector3(float.Parse(tokens[0], CultureInfo.InvariantCulture), float.Parse(tokens[1], CultureInfo.InvariantCulture), float.Parse(tokens[2], CultureInfo.InvariantCulture)));
 
 		tokens = target.Split(',');
-		this.target.setTargetPos(new Vector3(float.Parse(tokens[0]), float.Parse(tokens[1]), float.Parse(tokens[2])));
+		this.target.setTargetPos(new Vector3(float.Parse(tokens[0], CultureInfo.InvariantCulture), float.Parse(tokens[1], CultureInfo.InvariantCulture), float.Parse(tokens[2], CultureInfo.InvariantCulture)));
 
 		tokens = manqa.Split(',');
-		manq.setManq(maqNb, new Vector3(float.Parse(tokens[0]), float.Parse(tokens[1]), float.Parse(tokens[2])));
+		manq.setManq(maqNb, new Vector3(float.Parse(tokens[0], CultureInfo.InvariantCulture), float.Parse(tokens[1], CultureInfo.InvariantCulture), float.Parse(tokens[2], CultureInfo.InvariantCulture)));
 	}
 
 	public string getParams () {
@@ -100,9 +101,9 @@ public class ChallengeOnlineScript : MonoBehaviour {
 		maqPos = manq.getManqPos();
 		maqNb = manq.getManqNumber();
 
-		string ball = ballPos.x+","+ballPos.y+","+ballPos.z;
-		string tar = targetPos.x+","+targetPos.y+","+targetPos.z;
-		string maq = maqPos.x+","+maqPos.y+","+maqPos.z;
+		string ball = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", ballPos.x, ballPos.y, ballPos.z);
+		string tar = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", targetPos.x, targetPos.y, targetPos.z);
+		string maq = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", maqPos.x, maqPos.y, maqPos.z);
 		string output = ball+"|"+tar+"|"+maq+"|"+maqNb;
 
 		return output;
@@ -116,16 +117,16 @@ public class ChallengeOnlineScript : MonoBehaviour {
 		int maqNb = Int32.Parse(tokens[2]);
 
 		tokens = ball.Split(',');
-		ballContainer.setPosition(new Vector3(float.Parse(tokens[0]), float.Parse(tokens[1]), float.Parse(tokens[2])));
+		ballContainer.setPosition(new Vector3(float.Parse(tokens[0], CultureInfo.InvariantCulture), float.Parse(tokens[1], CultureInfo.InvariantCulture), float.Parse(tokens[2], CultureInfo.InvariantCulture)));
 
 		tokens = target.Split(',');
-		this.targetDC.setTargetPos(new Vector3(float.Parse(tokens[0]), float.Parse(tokens[1]), float.Parse(tokens[2])));
+		this.targetDC.setTargetPos(new Vector3(float.Parse(tokens[0], CultureInfo.InvariantCulture), float.Parse(tokens[1], CultureInfo.InvariantCulture), float.Parse(tokens[2], CultureInfo.InvariantCulture)));
 
 		manq.setManq(maqNb);
 	}
 
 	public void setDCscore (float score) {
-		string url = "http://dallano.example/FreeKickKings/funcs/DC.php?op=add&userId="+ PlayerPrefs.GetString("userId") +"&score="+score+"&date="+ PlayerPrefs.GetString("currentDCRewardDate");
+		string url = "http://dallano.example/FreeKickKings/funcs/DC.php?op=add&userId="+ PlayerPrefs.GetString("userId") +"&score="+score.ToString(CultureInfo.InvariantCulture)+"&date="+ PlayerPrefs.GetString("currentDCRewardDate");
 		WWW www = new WWW(url);
 
 		StartCoroutine(WaitForRequest(www));

@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using System.Collections;
 using Facebook.Unity;
 using System.IO;
+using System.Globalization;
 
 public class ScoreItemScript : MonoBehaviour {
 
@@ -56,7 +57,7 @@ public class ScoreItemScript : MonoBehaviour {
 
 		if (id.Equals(PlayerPrefs.GetString("userId")))
 		{
-			float s = float.Parse(score);
+			float s = float.Parse(score, CultureInfo.InvariantCulture);
 
 			if (s < PlayerPrefs.GetFloat("timeoutScore"))
 			{
@@ -80,7 +81,7 @@ public class ScoreItemScript : MonoBehaviour {
 	{
 		var urlString = "http://dallano.example/FreeKickKings/funcs/updateTimeoutScore.php?" +
 			"idUser=" + PlayerPrefs.GetString("userId") +
-			"&score=" + PlayerPrefs.GetFloat("timeoutScore");
+			"&score=" + PlayerPrefs.GetFloat("timeoutScore").ToString(CultureInfo.InvariantCulture);
 		WWW www = new WWW(urlString);
 	}
 
@@ -190,6 +191,7 @@ public class ScoreItemScript : MonoBehaviour {
 	IEnumerator downloadAvatar(WWW www, string id)
 	{
 		yield return www;
+		if (www.error != null) yield break;
 		Texture2D tex = new Texture2D(32, 32, TextureFormat.RGB24, false);
 		www.LoadImageIntoTexture(tex);
 		try {

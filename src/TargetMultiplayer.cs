@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using UnityEngine.UI;
+using System.Globalization;
 
 public class TargetMultiplayer : MonoBehaviour {
 
@@ -260,10 +261,10 @@ public class TargetMultiplayer : MonoBehaviour {
 		int manqIndex = int.Parse(ps[2]);
 		
 		string[] bpos = ballPosStr.Split(',');
-		ballContainer.setPosition(new Vector3( float.Parse(bpos[0]), float.Parse(bpos[1]), float.Parse(bpos[2]) ));
+		ballContainer.setPosition(new Vector3( float.Parse(bpos[0], CultureInfo.InvariantCulture), float.Parse(bpos[1], CultureInfo.InvariantCulture), float.Parse(bpos[2], CultureInfo.InvariantCulture) ));
 		
 		string[] tpos = targetPosStr.Split(',');
-		setTargetPos(new Vector3( float.Parse(tpos[0]), float.Parse(tpos[1]), float.Parse(tpos[2]) ));
+		setTargetPos(new Vector3( float.Parse(tpos[0], CultureInfo.InvariantCulture), float.Parse(tpos[1], CultureInfo.InvariantCulture), float.Parse(tpos[2], CultureInfo.InvariantCulture) ));
 		
 		manq.setManq(manqIndex);
 	}

@@ -3,6 +3,7 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
 using Facebook.Unity;
+using System.Globalization;
 
 public class TargetTimeout : MonoBehaviour {
 
@@ -180,7 +181,7 @@ public class TargetTimeout : MonoBehaviour {
 	}
 
 	private void updateScore() {
-		string url = "http://game-server.example/FreeKickKings/funcs/updateTimeoutScore.php?idUser="+PlayerPrefs.GetString("userId")+"&score="+getFinalScore();
+		string url = "http://game-server.example/FreeKickKings/funcs/updateTimeoutScore.php?idUser="+PlayerPrefs.GetString("userId")+"&score="+getFinalScore().ToString(CultureInfo.InvariantCulture);
 		WWW www = new WWW(url);
 		StartCoroutine(WaitForRequest(www));
 	}

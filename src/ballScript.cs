@@ -62,7 +62,7 @@ public class ballScript : MonoBehaviour {
 		rb.velocity = (aim - from - Physics.gravity * (0.5f * t * t)) / t;
 		rb.angularVelocity = spin;
 		ready = false;
-		shotData = "(" + aim.x + "," + aim.y + "," + aim.z + ")*" + power + "*(" + spin.x + "," + spin.y + "," + spin.z + ")";
+		shotData = string.Format(CultureInfo.InvariantCulture, "({0},{1},{2})*{3}*({4},{5},{6})", aim.x, aim.y, aim.z, power, spin.x, spin.y, spin.z);
 		target.SendMessage("onBallShot");
 		cameraScript.setFollow(true);
 		sfx.playKick();
