@@ -107,6 +107,7 @@ public class DCScoreItemScript : MonoBehaviour {
 
 	private IEnumerator downloadAvatar (WWW www, string id) {
 		yield return www;
+		if (www.error != null) yield break;
 		Texture2D tex = new Texture2D (32, 32, TextureFormat.RGB24, false);
 		www.LoadImageIntoTexture (tex);
 		avatar.sprite = Sprite.Create (tex, new Rect(0, 0, tex.width, tex.height), Vector2.zero);

@@ -225,22 +225,26 @@ public class MainOnlineScript : MonoBehaviour {
 			id = profile["id"].ToString();
 			name = profile["first_name"].ToString();
 			string email = profile.ContainsKey("email")?profile["email"].ToString():"notAvailable";
-			string gender = profile["gender"].ToString();
-			var ageRange = (Dictionary<string,object>)profile["age_range"];
+			string gender = profile.ContainsKey("gender")?profile["gender"].ToString():"notAvailable";
+			var ageRange = profile.ContainsKey("age_range")?(Dictionary<string,object>)profile["age_range"]:new Dictionary<string,object>();
 			string ageRangeMin = ageRange.ContainsKey("min")?ageRange["min"].ToString():string.Empty;
 			string ageRangeMax = ageRange.ContainsKey("max")?"-"+ageRange["max"].ToString():"+";
 			string ageRangeStr = ageRangeMin + ageRangeMax;
 			PlayerPrefs.SetString("userId",id);
 			PlayerPrefs.SetString("userName",name);
 			setUserUI();
-			string addUserStr = "http://freekick.example/FreeKickKings/funcs/addUser.php?id=" + id + "&name=" + name + 
-				"&email="+ email + "&gender="+ gender +"&ageRange="+ ageRangeStr;
+			string addUserStr = "http://freekick.example/FreeKickKings/funcs/addUser.php?id=" + id + "&name=" + WWW.EscapeURL(name) + 
+				"&email="+ WWW.EscapeURL(email) + "&gender="+ gender +"&ageRange="+ WWW.EscapeURL(ageRangeStr);
 			WWW userData = new WWW(addUserStr);
 			StartCoroutine(WaitForLogin(userData));
 			if(!PlayerPrefs.HasKey("gotLoginReward")){
 				coinsPanel.changeCoins(fbConnectReward);
 			}
 			PlayerPrefs.SetInt("gotLoginReward",1);
+		}
+		else {
+			Toast.show(LanguageManager.lang.error_internet);
+			if(fbConnectBtn != null)	fbConnectBtn.SetActive(true);
 		}
 	}
 
@@ -262,7 +266,7 @@ public class MainOnlineScript : MonoBehaviour {
 		else if(sceneNum == 3 || sceneNum == 4){ 
 			SceneManager.LoadScene(sceneNum == 3 ? "DCMenuScene" : "multiplayerMenuScene");
 		}
-		else{
+		else if(sceneNum < 3){
 			showScoreMethods[sceneNum]();
 			nothingTxt.text = string.Empty;
 			menuConnectBtn.SetActive(false);
@@ -290,6 +294,7 @@ public class MainOnlineScript : MonoBehaviour {
 	
 	IEnumerator getProfilePicFromServer(WWW www) {
 		yield return www;
+		if(www.error != null) yield break;
 		Texture2D tex = new Texture2D(32, 32, TextureFormat.RGB24, false);
 		www.LoadImageIntoTexture(tex);
 		myAvatar.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0, 0));
@@ -298,8 +303,8 @@ public class MainOnlineScript : MonoBehaviour {
 	}
 		
 	IEnumerator WaitForLogin(WWW www) {
-		StartCoroutine(updateServerCoins());
 		yield return www;
+		StartCoroutine(updateServerCoins());
 	}
 	
 	IEnumerator updateServerCoins() {

@@ -1,7 +1,7 @@
 // Stand-in of the Facebook SDK (Facebook.Unity), a sign-in service: the signed-in user and the friends come
 // from environment variables (FB_USER_ID, FB_USER_NAME, FB_USER_GENDER, FB_USER_AGE such as 18-24 or 21+,
-// FB_USER_EMAIL, FB_FRIENDS as ids joined with commas). Log-in fails with an error when no user is set, and
-// lasts for the run. Events and app requests are printed.
+// FB_USER_EMAIL, FB_FRIENDS as ids joined with commas); gender, age and email left unset are left out of the
+// profile. Log-in fails with an error when no user is set, and lasts for the run. Events and app requests are printed.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -83,13 +83,13 @@ namespace Facebook.Unity
 			} else if (path == "me") {
 				r.ResultDictionary["id"] = env("FB_USER_ID");
 				r.ResultDictionary["first_name"] = env("FB_USER_NAME");
-				r.ResultDictionary["gender"] = env("FB_USER_GENDER");
+				if (env("FB_USER_GENDER") != string.Empty) r.ResultDictionary["gender"] = env("FB_USER_GENDER");
 				if (env("FB_USER_EMAIL") != string.Empty) r.ResultDictionary["email"] = env("FB_USER_EMAIL");
 				string[] age = env("FB_USER_AGE").Replace("+", "").Split('-');
 				var range = new Dictionary<string, object>();
 				if (age[0] != string.Empty) range["min"] = age[0];
 				if (age.Length > 1) range["max"] = age[1];
-				r.ResultDictionary["age_range"] = range;
+				if (range.Count > 0) r.ResultDictionary["age_range"] = range;
 			} else if (path == "me/friends") {
 				r.ResultDictionary["data"] = env("FB_FRIENDS").Split(',', StringSplitOptions.RemoveEmptyEntries)
 					.Select(id => (object)new Dictionary<string, object> { ["id"] = id }).ToList();
