@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using Facebook.Unity;
+using System.Globalization;
 
 public class MultiplayerManager : MonoBehaviour {
 
@@ -59,6 +60,7 @@ public class MultiplayerManager : MonoBehaviour {
 			             "&selectedPlayer=" + selectedPlayer;
 			WWW www = new WWW (url);
 			yield return www;
+			if (canceled) yield break;
 			if (string.IsNullOrEmpty (www.error)) {
 				string[] data = www.text.Split ('*');
 				playerNb = int.Parse (data [0]);
@@ -91,6 +93,7 @@ public class MultiplayerManager : MonoBehaviour {
 		string url = "http://dallano.example/FreeKickKings/funcs/Multiplayer.php?op=checkPlayer2&idMatch=" + matchId;
 		WWW www = new WWW (url);
 		yield return www;
+		if (canceled) yield break;
 		if (string.IsNullOrEmpty (www.error)) {
 			if (www.text.Length > 2) {
 				Debug.Log(www.text);
@@ -105,6 +108,10 @@ public class MultiplayerManager : MonoBehaviour {
 			else {
 				StartCoroutine (checkPlayer2 ());
 			}
+		}
+		else { //no Connection
+			Toast.show(LanguageManager.lang.error_internet);
+			onCancel ();
 		}
 	}
 
@@ -164,7 +171,7 @@ public class MultiplayerManager : MonoBehaviour {
 			             "&idMatch=" + matchId +
 			             "&playerNb=" + playerNb +
 			             "&shotData=" + target.ball.getShotData () +
-			             "&score=" + target.LastShotScore +
+			             "&score=" + target.LastShotScore.ToString(CultureInfo.InvariantCulture) +
 			             "&shotNb=" + (4 - target.shotsLeft);
 			WWW www = new WWW (url);
 		}

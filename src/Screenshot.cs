@@ -97,9 +97,12 @@ public class Screenshot : MonoBehaviour
 
 		if (width > 960)
 		{
+			var full = tex;
 			tex = ScaleTexture(tex, 960);
+			Destroy(full);
 		}
 		var screenshot= tex.EncodeToJPG(100);
+		Destroy(tex);
 
 		WWWForm wwwForm = new WWWForm();
 		wwwForm.AddBinaryData("image", screenshot, "Screenshot.jpg");

@@ -469,7 +469,10 @@ namespace UnityEngine
 				c.gameObject.components.Remove(c);
 				return;
 			}
-			GameObject g = (GameObject)o;
+			if (!(o is GameObject g)) {
+				o.destroyed = true;
+				return;
+			}
 			foreach (Transform t in g.transform.children.ToList()) destroy(t.gameObject);
 			g.destroyed = true;
 			foreach (Component comp in g.components) comp.destroyed = true;
