@@ -1,6 +1,7 @@
 // One short test a job of the design, played through the host example.
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -32,7 +33,7 @@ public class JobTests
 		Play.start("home", id);
 		string login = Play.run("mainOnline fbLogin", "wait 2");
 		Assert.Contains("addUser.php?id=" + id + "&name=N" + id + "&email=notAvailable&gender=female&ageRange=18-24", login);
-		Assert.Contains("updateCoins.php?idUser=" + id + "&coins=2500", login);
+		Assert.Contains("updateCoins.php?idUser=" + id + "&coins=2550", login);
 		Assert.Contains("coinsTxt: 2550", login);
 		Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "avatars", id)));
 		Play.run("mainOnline fbLogin", "wait 2");
@@ -41,6 +42,10 @@ public class JobTests
 		Assert.Contains("toast: You are disconnected", off);
 		Assert.Contains("[+] fbConnectBtn", off);
 		Assert.Contains("toast: You are not connected", Play.run("settingsPanel disconnect"));
+		Environment.SetEnvironmentVariable("FB_USER_GENDER", null);
+		Environment.SetEnvironmentVariable("FB_USER_AGE", null);
+		Assert.Contains("&gender=notAvailable", Play.run("mainOnline fbLogin", "wait 1"));
+		Assert.Equal(id, PlayerPrefs.GetString("userId"));
 	}
 
 	[Fact]
@@ -155,6 +160,7 @@ public class JobTests
 	{
 		string id = Play.newUser();
 		Play.signedIn("challengeScene", id);
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		Play.run("target setTouchEnabled true", "touch 640 400", "target setTouchEnabled false");
 		Assert.True(GameObject.Find("target").GetComponent<Target>().getTargetPos().y > 1.5f);
 		Assert.Contains("[+] manqMenu", Play.run("manqMenu SetActive true; manqMenu showMenu", "manq addManq", "manq addManq", "manq removeManq", "manq moveforward"));
@@ -171,6 +177,7 @@ public class JobTests
 		Assert.Matches("txtscoref: [1-9]", end);
 		string sent = Play.run("challengeBtn onChallengeFriends", "wait 2");
 		Assert.Contains("addChallenge.php?id=" + id + "&params=0,0.11,30|0,", sent);
+		Assert.Matches("&score=[0-9]+(\\.[0-9]+)?" + Environment.NewLine, sent);
 		Assert.Contains("toast: Challenge sent to your friends!", sent);
 		Assert.Equal(2565, PlayerPrefs.GetInt("coins"));
 	}
@@ -182,7 +189,9 @@ public class JobTests
 		Play.signedIn("challengeScene", a, b);
 		Play.run("swipe 640 100 900 360", "wait 5", "swipe 640 100 900 360", "wait 5", "swipe 640 100 900 360", "wait 5", "challengeBtn onChallengeFriends", "wait 1");
 		Assert.Contains("titleTxt: N" + a + "'s Challenge", Play.signedIn("challengeMenuScene", b, a));
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		Play.run("challengesContainer/0 onChallengeClick", "wait 2");
+		Assert.Equal(0.11f, GameObject.Find("ballContainer").transform.position.y, 3);
 		string beat = Play.run(center, "wait 5", center, "wait 5", center, "wait 8");
 		Assert.Contains("updateChallenge.php?id=", beat);
 		Assert.Contains("&userId=" + b + "&score=", beat);
@@ -228,16 +237,17 @@ public class JobTests
 		string a = Play.newUser(), b = Play.newUser();
 		Play.server("addUser.php?id=" + a + "&name=Ann");
 		Play.server("updateTimeoutScore.php?idUser=" + a + "&score=30");
-		Play.server("updateTimeoutScore.php?idUser=" + b + "&score=12");
+		Play.server("updateTimeoutScore.php?idUser=" + b + "&score=12.5");
 		Play.start("home", b, a);
-		PlayerPrefs.SetFloat("timeoutScore", 20);
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		PlayerPrefs.SetFloat("timeoutScore", 20.5f);
 		Play.run("mainOnline fbLogin", "wait 1");
 		SceneManager.LoadScene("timeoutMenuScene");
 		string board = Play.run("wait 1");
-		Assert.Contains("bestScoreTxt: 20", board);
+		Assert.Contains("bestScoreTxt: 20,5", board);
 		Assert.Contains("ScoresContainer/0/nameTxt: Ann", board);
 		Assert.Contains("ScoresContainer/1/nameTxt: N" + b, board);
-		Assert.Contains("updateTimeoutScore.php?idUser=" + b + "&score=20", board);
+		Assert.Contains("updateTimeoutScore.php?idUser=" + b + "&score=20.5", board);
 		Assert.Contains("leaderboardToggle: [leaderboardToggleGlobal]", Play.run("mainOnline toggleScores"));
 	}
 
@@ -279,10 +289,14 @@ public class JobTests
 		string me = Play.newUser(), opp = Play.newUser();
 		Play.server("addUser.php?id=" + opp + "&name=Opp");
 		Assert.Contains("myLevelTxt: 1", Play.signedIn("multiplayerMenuScene", me));
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		Play.run("multiManager connect", "multiManager onCancel", "wait 2");
+		Assert.DoesNotContain("checkPlayer2", Play.run("wait 2"));
 		Assert.Contains("matchLoading: Finding an opponent...", Play.run("multiManager connect"));
 		string match = Play.server("Multiplayer.php?op=find&idUser=" + opp + "&selectedPlayer=sigurdsson").Split('*')[1];
 		string start = Play.run("wait 1.5");
 		Assert.Contains("oppNameTxt: Opp", start);
+		Assert.Equal(0.11f, GameObject.Find("ballContainer").transform.position.y, 3);
 		Assert.Contains("[sound] sfx kick", Play.run(center, "wait 5"));
 		Assert.StartsWith("(", Play.server("Multiplayer.php?op=checkOppShot&idMatch=" + match + "&playerNb=2&turn=1"));
 		Play.server("Multiplayer.php?op=addShotData&idMatch=" + match + "&playerNb=2&shotData=(0,1.22,50)*0.5*(0,0,0)&score=10&shotNb=1");
@@ -308,6 +322,10 @@ public class JobTests
 		Assert.Contains("targetShotsTxt: 1", menu);
 		Assert.Contains("missedShotsTxt: 1", menu);
 		Assert.Matches("averageScoreTxt: [45]\\.[0-9]", menu);
+		Environment.SetEnvironmentVariable("FB_USER_ID", Play.newUser());
+		string login = Play.run("mainOnline fbLogin", "wait 1");
+		Assert.DoesNotContain("[error]", login);
+		Assert.Contains("addUser.php", login);
 	}
 
 	[Fact]
