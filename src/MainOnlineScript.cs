@@ -342,7 +342,7 @@ public class MainOnlineScript : MonoBehaviour {
 			if(response.Length > 2) {
 				for(int i = 2; i < response.Length; i++) {
 					string[] data = response[i].Split ('*');
-					GameObject chal = Instantiate(challengeItem) as GameObject;
+					GameObject chal = Instantiate(challengeItem);
 					chal.transform.SetParent(challengesContainer);
 					chal.GetComponent<ChallengeItemScript>().initializeItem(data);
 					if(i < seen)	chal.GetComponent<ChallengeItemScript>().setNew();
@@ -373,7 +373,7 @@ public class MainOnlineScript : MonoBehaviour {
 			if(response.Length > 2) {
 				for(int i = 2; i < response.Length; i++) {
 					string[] data = response[i].Split ('*');
-					GameObject chal = Instantiate(challengeItem) as GameObject;
+					GameObject chal = Instantiate(challengeItem);
 					chal.transform.SetParent(myChallengesContainer);
 					chal.GetComponent<ChallengeItemScript>().initializeItem(data);
 					if(i < seen)	chal.GetComponent<ChallengeItemScript>().setNew();
@@ -412,7 +412,7 @@ public class MainOnlineScript : MonoBehaviour {
 			if(response.Length > 0) {
 				for(int i = 1; i < response.Length; i++) {
 					string[] data = response[i].Split ('*');
-					GameObject score = Instantiate(scoreItem) as GameObject;
+					GameObject score = Instantiate(scoreItem);
 					score.transform.SetParent(ScoresContainer);
 					score.GetComponent<ScoreItemScript>().initializeTimeoutItem(i,data);
 				}
@@ -432,7 +432,7 @@ public class MainOnlineScript : MonoBehaviour {
 			if(response.Length > 0) {
 				for(int i = 1; i < response.Length; i++) {
 					string[] data = response[i].Split ('*');
-					GameObject score = Instantiate(scoreItem) as GameObject;
+					GameObject score = Instantiate(scoreItem);
 					score.transform.SetParent(globalScoresContainer);
 					score.GetComponent<ScoreItemScript>().initializeTimeoutItem(i,data);
 				}
@@ -468,7 +468,7 @@ public class MainOnlineScript : MonoBehaviour {
 			if(response.Length > 0) {
 				for(int i = 1; i < response.Length; i++) {
 					string[] data = response[i].Split ('*');
-					GameObject score = Instantiate(scoreItem) as GameObject;
+					GameObject score = Instantiate(scoreItem);
 					score.transform.SetParent(ScoresContainer);
 					score.GetComponent<ScoreItemScript>().initializeCrossbarItem(i,data);
 				}
@@ -488,7 +488,7 @@ public class MainOnlineScript : MonoBehaviour {
 			if(response.Length > 0) {
 				for(int i = 1; i < response.Length; i++) {
 					string[] data = response[i].Split ('*');
-					GameObject score = Instantiate(scoreItem) as GameObject;
+					GameObject score = Instantiate(scoreItem);
 					score.transform.SetParent(globalScoresContainer);
 					score.GetComponent<ScoreItemScript>().initializeCrossbarItem(i,data);
 				}
@@ -548,7 +548,7 @@ public class MainOnlineScript : MonoBehaviour {
 			if(response.Length > 4){
 				for(int i=4;i<response.Length;i++){
 					string[] data = response[i].Split ('*');
-					GameObject score = Instantiate(scoreItemDC) as GameObject;
+					GameObject score = Instantiate(scoreItemDC);
 					score.transform.SetParent(ScoresContainer);
 					score.GetComponent<DCScoreItemScript>().initializeItem(i-3,data);
 				}
@@ -628,7 +628,7 @@ public class MainOnlineScript : MonoBehaviour {
 			if(response.Length > 0) {
 				for(int i = 1; i < response.Length; i++) {
 					string[] data = response[i].Split ('*');
-					GameObject score = Instantiate(scoreItem) as GameObject;
+					GameObject score = Instantiate(scoreItem);
 					score.transform.SetParent(ScoresContainer);
 					score.GetComponent<ScoreItemScript>().initializeCrossbarItem(i,data);
 				}
@@ -649,7 +649,7 @@ public class MainOnlineScript : MonoBehaviour {
 			if(response.Length > 0) {
 				for(int i = 1; i < response.Length; i++) {
 					string[] data = response[i].Split ('*');
-					GameObject score = Instantiate(scoreItem) as GameObject;
+					GameObject score = Instantiate(scoreItem);
 					score.transform.SetParent(globalScoresContainer);
 					score.GetComponent<ScoreItemScript>().initializeCrossbarItem(i,data);
 				}

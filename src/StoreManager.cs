@@ -55,7 +55,7 @@ public class StoreManager : MonoBehaviour {
 
 		string[] playersList = PlayerPrefs.GetString ("players").Split(new string[] { "," }, System.StringSplitOptions.None);
 		for (int i = 0; i < playersPrices.Length; i++) {
-			GameObject item = Instantiate(storeItemPrefab, storeItemPrefab.transform.localPosition, Quaternion.identity) as GameObject;
+			GameObject item = Instantiate(storeItemPrefab, storeItemPrefab.transform.localPosition, Quaternion.identity);
 			bool owned = contains(playersList, playersSprites [i].name);
 			item.GetComponent<StoreItem>().init(playersSprites[i], playersPrices[i], "players", owned);
 			item.transform.SetParent(lists[0].transform);
@@ -63,7 +63,7 @@ public class StoreManager : MonoBehaviour {
 
 		string[] fieldsList = PlayerPrefs.GetString ("fields").Split(new string[] { "," }, System.StringSplitOptions.None);
 		for (int i = 0; i < fieldsPrices.Length; i++) {
-			GameObject item = Instantiate(storeItemPrefab, storeItemPrefab.transform.localPosition, Quaternion.identity) as GameObject;
+			GameObject item = Instantiate(storeItemPrefab, storeItemPrefab.transform.localPosition, Quaternion.identity);
 			bool owned = contains(fieldsList, fieldsSprites [i].name);
 			item.GetComponent<StoreItem>().init(fieldsSprites[i], fieldsPrices[i], "fields", owned);
 			item.transform.SetParent(lists[1].transform);
@@ -71,7 +71,7 @@ public class StoreManager : MonoBehaviour {
 
 		string[] ballsList = PlayerPrefs.GetString ("balls").Split(new string[] { "," }, System.StringSplitOptions.None);
 		for (int i = 0; i < ballsPrices.Length; i++) {
-			GameObject item = Instantiate(storeItemPrefab, storeItemPrefab.transform.localPosition, Quaternion.identity) as GameObject;
+			GameObject item = Instantiate(storeItemPrefab, storeItemPrefab.transform.localPosition, Quaternion.identity);
 			bool owned = contains(ballsList, ballsSprites [i].name);
 			item.GetComponent<StoreItem>().init(ballsSprites[i], ballsPrices[i], "balls", owned);
 			item.transform.SetParent(lists[2].transform);
@@ -79,7 +79,7 @@ public class StoreManager : MonoBehaviour {
 
 		string[] decorsList = PlayerPrefs.GetString ("decors").Split(new string[] { "," }, System.StringSplitOptions.None);
 		for (int i = 0; i < decorsPrices.Length; i++) {
-			GameObject item = Instantiate(storeItemPrefab, storeItemPrefab.transform.localPosition, Quaternion.identity) as GameObject;
+			GameObject item = Instantiate(storeItemPrefab, storeItemPrefab.transform.localPosition, Quaternion.identity);
 			bool owned = contains(decorsList, decorsSprites [i].name);
 			item.GetComponent<StoreItem>().init(decorsSprites[i], decorsPrices[i], "decors", owned);
 			item.transform.SetParent(lists[3].transform);
