@@ -30,14 +30,12 @@ public class ChallengeItemScript : MonoBehaviour {
 	public void initializeItem (string[] challenge) {
 		challengeId = challenge[0];
 		byte[] bytes = System.Convert.FromBase64String(challenge[1]);
-		string s = System.Text.Encoding.UTF8.GetString(bytes);
-		userName = s;
+		userName = System.Text.Encoding.UTF8.GetString(bytes);
 		parms = challenge[2];
 		highScore = float.Parse(challenge[3], CultureInfo.InvariantCulture);
 
 		bytes = System.Convert.FromBase64String(challenge[4]);
-		s = System.Text.Encoding.UTF8.GetString(bytes);
-		highScorer = s;
+		highScorer = System.Text.Encoding.UTF8.GetString(bytes);
 
 		challengerId = challenge[5];
 

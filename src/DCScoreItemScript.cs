@@ -44,8 +44,7 @@ public class DCScoreItemScript : MonoBehaviour {
 
 		id = scoreItem[0];
 		byte[] bytes = System.Convert.FromBase64String(scoreItem[1]);
-		string s = System.Text.Encoding.UTF8.GetString(bytes);
-		userName = s;
+		userName = System.Text.Encoding.UTF8.GetString(bytes);
 		
 		int reward = 0;
 		if (r == 1) {

@@ -49,9 +49,8 @@ public class ScoreItemScript : MonoBehaviour {
 		}
 
 		id = scoreItem[0];
-		var userNameBase64Arr = Convert.FromBase64String(scoreItem[1]);
-		var userNameBase64 = Encoding.UTF8.GetString(userNameBase64Arr);
-		userName = userNameBase64;
+		var userNameBytes = Convert.FromBase64String(scoreItem[1]);
+		userName = Encoding.UTF8.GetString(userNameBytes);
 		score = scoreItem[2];
 		rank = r;
 
@@ -110,9 +109,8 @@ public class ScoreItemScript : MonoBehaviour {
 		}
 
 		id = scoreItem[0];
-		var userNameBase64Arr = Convert.FromBase64String(scoreItem[1]);
-		var userNameBase64 = Encoding.UTF8.GetString(userNameBase64Arr);
-		userName = userNameBase64;
+		var userNameBytes = Convert.FromBase64String(scoreItem[1]);
+		userName = Encoding.UTF8.GetString(userNameBytes);
 		score = scoreItem[2];
 		rank = r;
 
@@ -160,12 +158,11 @@ public class ScoreItemScript : MonoBehaviour {
 		FileInfo finfo = path != null ? new FileInfo(path) : null;
 		if (finfo != null && finfo.Exists)
 		{
-			byte[] fileData;
-			fileData = File.ReadAllBytes(path);
-			var prest = new Texture2D(128, 128, TextureFormat.RGB24, false);
-			prest.LoadImage(fileData);
+			byte[] fileData = File.ReadAllBytes(path);
+			var tex = new Texture2D(128, 128, TextureFormat.RGB24, false);
+			tex.LoadImage(fileData);
 
-			avatar.sprite = Sprite.Create(prest, new Rect(0, 0, prest.width, prest.height), Vector2.zero);
+			avatar.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.zero);
 		}
 		else
 		{
@@ -182,7 +179,7 @@ public class ScoreItemScript : MonoBehaviour {
 				{
 					IDictionary dict = result.ResultDictionary["data"] as IDictionary;
 					string imgUrl = dict["url"].ToString();
-					WWW www = new WWW(@imgUrl);
+					WWW www = new WWW(imgUrl);
 					StartCoroutine(downloadAvatar(www, id));
 				}
 			});
