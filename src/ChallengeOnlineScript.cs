@@ -17,8 +17,8 @@ public class ChallengeOnlineScript : MonoBehaviour {
 
 	private Vector3 ballPos;
 	private Vector3 targetPos;
-	private Vector3 maqPos;
-	private int maqNb;
+	private Vector3 manqPos;
+	private int manqNb;
 
 	// Use this for initialization
 	void Start () {
@@ -82,8 +82,8 @@ public class ChallengeOnlineScript : MonoBehaviour {
 
 		string ball = tokens[0];
 		string target = tokens[1];
-		string manqa = tokens[2];
-		int maqNb = Int32.Parse(tokens[3]);
+		string manqStr = tokens[2];
+		int manqNb = Int32.Parse(tokens[3]);
 
 		tokens = ball.Split(',');
 		ballContainer.setPosition(new Vector3(float.Parse(tokens[0], CultureInfo.InvariantCulture), float.Parse(tokens[1], CultureInfo.InvariantCulture), float.Parse(tokens[2], CultureInfo.InvariantCulture)));
@@ -91,20 +91,20 @@ public class ChallengeOnlineScript : MonoBehaviour {
 		tokens = target.Split(',');
 		this.target.setTargetPos(new Vector3(float.Parse(tokens[0], CultureInfo.InvariantCulture), float.Parse(tokens[1], CultureInfo.InvariantCulture), float.Parse(tokens[2], CultureInfo.InvariantCulture)));
 
-		tokens = manqa.Split(',');
-		manq.setManq(maqNb, new Vector3(float.Parse(tokens[0], CultureInfo.InvariantCulture), float.Parse(tokens[1], CultureInfo.InvariantCulture), float.Parse(tokens[2], CultureInfo.InvariantCulture)));
+		tokens = manqStr.Split(',');
+		manq.setManq(manqNb, new Vector3(float.Parse(tokens[0], CultureInfo.InvariantCulture), float.Parse(tokens[1], CultureInfo.InvariantCulture), float.Parse(tokens[2], CultureInfo.InvariantCulture)));
 	}
 
 	public string getParams () {
 		ballPos = ballContainer.getPosition();
 		targetPos = target.getTargetPos();
-		maqPos = manq.getManqPos();
-		maqNb = manq.getManqNumber();
+		manqPos = manq.getManqPos();
+		manqNb = manq.getManqNumber();
 
 		string ball = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", ballPos.x, ballPos.y, ballPos.z);
 		string tar = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", targetPos.x, targetPos.y, targetPos.z);
-		string maq = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", maqPos.x, maqPos.y, maqPos.z);
-		string output = ball+"|"+tar+"|"+maq+"|"+maqNb;
+		string manqStr = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", manqPos.x, manqPos.y, manqPos.z);
+		string output = ball+"|"+tar+"|"+manqStr+"|"+manqNb;
 
 		return output;
 	}
@@ -114,7 +114,7 @@ public class ChallengeOnlineScript : MonoBehaviour {
 
 		string ball = tokens[0];
 		string target = tokens[1];
-		int maqNb = Int32.Parse(tokens[2]);
+		int manqNb = Int32.Parse(tokens[2]);
 
 		tokens = ball.Split(',');
 		ballContainer.setPosition(new Vector3(float.Parse(tokens[0], CultureInfo.InvariantCulture), float.Parse(tokens[1], CultureInfo.InvariantCulture), float.Parse(tokens[2], CultureInfo.InvariantCulture)));
@@ -122,7 +122,7 @@ public class ChallengeOnlineScript : MonoBehaviour {
 		tokens = target.Split(',');
 		this.targetDC.setTargetPos(new Vector3(float.Parse(tokens[0], CultureInfo.InvariantCulture), float.Parse(tokens[1], CultureInfo.InvariantCulture), float.Parse(tokens[2], CultureInfo.InvariantCulture)));
 
-		manq.setManq(maqNb);
+		manq.setManq(manqNb);
 	}
 
 	public void setDCscore (float score) {

@@ -15,10 +15,10 @@ public class MenuManager : MonoBehaviour {
     public void onElementClick(string s)
     {
         anim.Play("menuOut");
-        StartCoroutine(loadsc(s));
+        StartCoroutine(loadScene(s));
     }
 
-    IEnumerator loadsc(string s)
+    IEnumerator loadScene(string s)
     {
         // Gives menuOut time to play before loading. This is scaled time, so it stalls while
         // Time.timeScale is 0.

@@ -175,10 +175,10 @@ public class StoreManager : MonoBehaviour {
 	}
 
 	public void onPurchaseEvent(int coins, string item){
-		var tutParams = new Dictionary<string, object>();
-		tutParams ["coins"] = coins;
-		tutParams ["item"] = item;
-		FB.LogAppEvent("purchase", null, tutParams);
+		var parameters = new Dictionary<string, object>();
+		parameters ["coins"] = coins;
+		parameters ["item"] = item;
+		FB.LogAppEvent("purchase", null, parameters);
 	}
 
 	public void loadHome(){

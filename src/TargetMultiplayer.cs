@@ -62,8 +62,8 @@ public class TargetMultiplayer : MonoBehaviour {
 		
 		rend = GetComponent<Renderer>();
 
-		Vector2 pp = new Vector2(targetLocalPos.x*offsetAdapter.x, targetLocalPos.z*offsetAdapter.y) + offsetZero;
-		rend.material.mainTextureOffset = pp;
+		Vector2 offset = new Vector2(targetLocalPos.x*offsetAdapter.x, targetLocalPos.z*offsetAdapter.y) + offsetZero;
+		rend.material.mainTextureOffset = offset;
 
 		targetPos = transform.TransformPoint(targetLocalPos);
 
@@ -78,8 +78,8 @@ public class TargetMultiplayer : MonoBehaviour {
 	public void setTargetPos(Vector3 p) {
 		// set the target
 		Vector3 pos = transform.InverseTransformPoint(p);
-		Vector2 realP = new Vector2(pos.x*offsetAdapter.x, pos.z*offsetAdapter.y) + offsetZero;
-		rend.material.mainTextureOffset = realP;
+		Vector2 uv = new Vector2(pos.x*offsetAdapter.x, pos.z*offsetAdapter.y) + offsetZero;
+		rend.material.mainTextureOffset = uv;
 
 		targetPos = p;
 	}
@@ -258,7 +258,7 @@ public class TargetMultiplayer : MonoBehaviour {
 		string[] ps = p.Split('|');
 		string ballPosStr = ps[0];
 		string targetPosStr = ps[1];
-		int manqIndex = int.Parse(ps[2]);
+		int manqNb = int.Parse(ps[2]);
 		
 		string[] bpos = ballPosStr.Split(',');
 		ballContainer.setPosition(new Vector3( float.Parse(bpos[0], CultureInfo.InvariantCulture), float.Parse(bpos[1], CultureInfo.InvariantCulture), float.Parse(bpos[2], CultureInfo.InvariantCulture) ));
@@ -266,6 +266,6 @@ public class TargetMultiplayer : MonoBehaviour {
 		string[] tpos = targetPosStr.Split(',');
 		setTargetPos(new Vector3( float.Parse(tpos[0], CultureInfo.InvariantCulture), float.Parse(tpos[1], CultureInfo.InvariantCulture), float.Parse(tpos[2], CultureInfo.InvariantCulture) ));
 		
-		manq.setManq(manqIndex);
+		manq.setManq(manqNb);
 	}
 }

@@ -60,8 +60,8 @@ public class TargetTimeout : MonoBehaviour {
 
 		rend = GetComponent<Renderer>();
 
-		Vector2 pp = new Vector2(targetLocalPos.x*offsetAdapter.x, targetLocalPos.z*offsetAdapter.y) + offsetZero;
-		rend.material.mainTextureOffset = pp;
+		Vector2 offset = new Vector2(targetLocalPos.x*offsetAdapter.x, targetLocalPos.z*offsetAdapter.y) + offsetZero;
+		rend.material.mainTextureOffset = offset;
 
 		targetPos = transform.TransformPoint(targetLocalPos);
 
@@ -71,8 +71,8 @@ public class TargetTimeout : MonoBehaviour {
 	public void setTargetPos(Vector3 p) {
 		// set the target
 		Vector3 pos = transform.InverseTransformPoint(p);
-		Vector2 realP = new Vector2(pos.x*offsetAdapter.x, pos.z*offsetAdapter.y) + offsetZero;
-		rend.material.mainTextureOffset = realP;
+		Vector2 uv = new Vector2(pos.x*offsetAdapter.x, pos.z*offsetAdapter.y) + offsetZero;
+		rend.material.mainTextureOffset = uv;
 
 		targetPos = p;
 	}
