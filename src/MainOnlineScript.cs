@@ -251,10 +251,10 @@ public class MainOnlineScript : MonoBehaviour {
 	void setUserUI() {
 		myName.text = name;
 		if(myAvatar != null) {
-			FileInfo theSourceFile = new System.IO.FileInfo (Application.dataPath + "/../avatars/" + id);
+			FileInfo theSourceFile = new FileInfo (Application.dataPath + "/../avatars/" + id);
 			if (theSourceFile != null && theSourceFile.Exists) 
 			{
-				byte[] fileData = System.IO.File.ReadAllBytes(Application.dataPath + "/../avatars/" + id);
+				byte[] fileData = File.ReadAllBytes(Application.dataPath + "/../avatars/" + id);
 				Texture2D tex = new Texture2D(128, 128,TextureFormat.RGB24, false);
 				tex.LoadImage(fileData); 
 				myAvatar.sprite= Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0, 0));
@@ -299,7 +299,7 @@ public class MainOnlineScript : MonoBehaviour {
 		www.LoadImageIntoTexture(tex);
 		myAvatar.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0, 0));
 		byte[] bytes = tex.EncodeToJPG();
-		System.IO.File.WriteAllBytes(Application.dataPath + "/../avatars/" + id, bytes);
+		File.WriteAllBytes(Application.dataPath + "/../avatars/" + id, bytes);
 	}
 		
 	IEnumerator WaitForLogin(WWW www) {

@@ -25,8 +25,8 @@ public class TargetTimeout : MonoBehaviour {
 
 	public Transform hitPoint;
 	
-	public UnityEngine.UI.Text highscore;
-	public UnityEngine.UI.Text txtscoref;
+	public Text highscore;
+	public Text txtscoref;
 	
 	private float finalScore;
 

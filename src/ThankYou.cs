@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 public class ThankYou : MonoBehaviour {
 
-	public UnityEngine.UI.Text list;
+	public Text list;
 	
 	private string filePath;
 	
