@@ -1,4 +1,4 @@
-// The rules, branches and error paths the jobs rest on.
+// The rules, branches and error paths the features rest on.
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;

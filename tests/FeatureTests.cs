@@ -1,4 +1,4 @@
-// One short test a job of the design, played through the host example.
+// One short test a feature of the game, played through the host example.
 using System;
 using System.Diagnostics;
 using System.Globalization;
@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class JobTests
+public class FeatureTests
 {
 	const string center = "swipe 640 100 640 360";
 	static readonly string yesterday = DateTime.UtcNow.AddDays(-1).ToString("yyyy-MM-dd");
